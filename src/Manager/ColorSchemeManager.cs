@@ -5,7 +5,6 @@ using Galbetro.Helpers;
 using Galbetro.Helpers.Enums;
 using Galbetro.Data.Assets;
 using System.Collections;
-using Galbetro.Services;
 using Galbetro.Components.Poly;
 using Galbetro.Components.Managers;
 
@@ -126,8 +125,8 @@ namespace Galbetro.Components.Manager
             Particles = ParticleObject.GetComponent<ParticleSystem>();
 
             ScoreText = ScoreObject.GetComponent<Text>();
-            GhostText = ScoreObject.GetComponent<Text>();
-            StrikeText = ScoreObject.GetComponent<Text>();
+            GhostText = GhostObject.GetComponent<Text>();
+            StrikeText = StrikeObject.GetComponent<Text>();
         }
 
         protected override void Start()
@@ -168,6 +167,8 @@ namespace Galbetro.Components.Manager
             {
                 Texts[a].color = CurrentColorScheme.Font;
             }
+
+            EventManager.Global.Fire(EventType.Local.SET_COLOR_SCHEME);
         }
 
         public IEnumerator BlendNextColorScheme(ColorScheme nextColorScheme)

@@ -5,7 +5,6 @@ using UnityEngine.Audio;
 using Galbetro.Components.Managers;
 using Galbetro.Components.Manager;
 using Galbetro.Components.Poly;
-using Galbetro.Components.Singletons;
 
 using Galbetro.Helpers;
 using Galbetro.Helpers.Constants;
