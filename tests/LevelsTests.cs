@@ -1,6 +1,7 @@
 using Galbetro.Components.Managers;
 using Galbetro.Components.UI;
 using Galbetro.Data.Assets;
+using Galbetro.Helpers;
 using Galbetro.Helpers.Enums;
 using UnityEngine;
 using Xunit;
@@ -60,6 +61,17 @@ namespace Galbetro.Tests
             Assert.Equal(sides, Poly.Sides);
             Assert.Equal(sides, Edges.Length);
             Assert.Equal(name, Poly.Name);
+        }
+
+        [Fact]
+        public void PreferencesOutliveARestartOnlyOnceFlushed()
+        {
+            LocalDataHelper.TopLevel = 5;
+            Assert.Equal(5, LocalDataHelper.TopLevel);
+            Assert.Contains("top level 1", Play("state\n"));
+
+            CachedPlayerPrefs.Flush();
+            Assert.Contains("top level 5", Play("state\n"));
         }
     }
 }
