@@ -226,11 +226,7 @@ namespace UnityEngine
         /// <summary>
         /// The world position.
         /// </summary>
-        public Vector3 position
-        {
-            get => parent == null ? localPosition : parent.TransformPoint(localPosition);
-            set => localPosition = parent == null ? value : parent.InverseTransformPoint(value);
-        }
+        public Vector3 position => parent == null ? localPosition : parent.TransformPoint(localPosition);
 
         public Vector3 TransformPoint(Vector3 point)
         {

@@ -29,10 +29,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
 
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var value) ? int.Parse(value) : defaultValue;
-
-        public static void SetInt(string key, int value) => Values[key] = value.ToString();
-
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var value) ? value : defaultValue;
 
         public static void SetString(string key, string value) => Values[key] = value;

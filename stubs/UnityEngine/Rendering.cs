@@ -10,7 +10,7 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> colors;
         private readonly Dictionary<string, float> floats;
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
@@ -33,24 +33,16 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var value) ? value : Color.white;
 
         public void SetFloat(string name, float value) => floats[name] = value;
-
-        public float GetFloat(string name) => floats.TryGetValue(name, out var value) ? value : 0f;
     }
 
     public class Renderer : Component
     {
         private Material own;
 
-        public Material sharedMaterial;
-
         /// <summary>
-        /// The first read copies the shared material, so changes stay on this renderer.
+        /// The renderer's own material; a clone of the object gets a copy of it.
         /// </summary>
-        public Material material
-        {
-            get => own ??= sharedMaterial == null ? new Material() : new Material(sharedMaterial);
-            set => own = value;
-        }
+        public Material material => own ??= new Material();
     }
 
     public class MeshRenderer : Renderer
