@@ -17,6 +17,10 @@ namespace Galbetro.Tests
             StartGame();
             var colors = ColorSchemeManager.Instance;
             var first = colors.Playlist[0];
+            var next = colors.Playlist[2];
+            colors.Playlist.Remove(next);
+            colors.Playlist.Insert(1, next);
+            Assert.NotEqual(first.Font, next.Font);
             var material = Poly.GetComponent<Renderer>().material;
             Assert.Same(first, colors.CurrentColorScheme);
             Assert.Equal(first.MaterialSky, material.GetColor("_Light0"));
@@ -29,14 +33,18 @@ namespace Galbetro.Tests
             }
 
             ClearLevel();
-            Assert.Same(colors.Playlist[1], colors.CurrentColorScheme);
+            Assert.Same(next, colors.CurrentColorScheme);
             WaitUntil(() => Poly.GameState == GameState.Started);
-            Assert.Equal(colors.Playlist[1].MaterialSky, material.GetColor("_Light0"));
-            Assert.Equal(colors.Playlist[1].GradientBottom, colors.GradientBottomObject.GetComponent<Camera>().backgroundColor);
+            Assert.Equal(next.MaterialSky, material.GetColor("_Light0"));
+            Assert.Equal(next.GradientBottom, colors.GradientBottomObject.GetComponent<Camera>().backgroundColor);
+            var score = Find<ScoreOverlay>();
+            Assert.Equal(next.Font, score.ScoreText.color);
+            Assert.Equal(next.Font, score.ShareScoreText.color);
+            Assert.Equal(next.Font, score.StreakText.color);
 
             Hit();
             var lit = Edges.Single(e => e.Lit);
-            Assert.Equal(colors.Playlist[1].Highlight, lit.GetComponent<Renderer>().material.color);
+            Assert.Equal(next.Highlight, lit.GetComponent<Renderer>().material.color);
             Assert.True(lit.GlowObject.activeSelf);
         }
 

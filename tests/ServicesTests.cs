@@ -117,6 +117,7 @@ namespace Galbetro.Tests
             Find<SummaryOverlay>().OnBuyPremium();
             Assert.True(LocalDataHelper.Premium);
             Assert.False(Find<SummaryOverlay>().NoAdsObject.activeSelf);
+            Assert.Equal("1", PlayerPrefs.GetString("Premium"));
 
             Host.Reset();
             StartGame();

@@ -177,7 +177,7 @@ namespace Galbetro.Components.Manager
             var purchaseObject = NewOverlay("PurchaseOverlay", 0f);
             var message = NewGraphic<Text>("Message", purchaseObject);
 
-            BuildColorSchemes(scoreText, shareScoreText, streakText, new List<Text>(optionTexts) { topScoreText, challengeText, restartText, shareScoreText, streakText, streakLabel, message }, noAdsImage);
+            BuildColorSchemes(scoreText, shareScoreText, streakText, new List<Text>(optionTexts) { topScoreText, challengeText, restartText, streakLabel, message }, noAdsImage);
 
             var achievementObject = NewObject("AchievementManager");
             achievementObject.AddComponent<AchievementManager>();
