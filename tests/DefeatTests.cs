@@ -92,8 +92,11 @@ namespace Galbetro.Tests
             Assert.Equal(Find<ScoreOverlay>().DefaultPosition, ((RectTransform)Find<ScoreOverlay>().ScoreText.transform).anchoredPosition.y);
         }
 
-        [Fact]
-        public void TheSecondChanceGoesOnWhenAcceptedAndDestroysThePolyWhenDeclined()
+        /// <summary>
+        /// Loses twice, then misses with two of the three edges lit: the third attempt offers the
+        /// second chance.
+        /// </summary>
+        private static PromptOverlay OfferSecondChance()
         {
             StartGame();
             Lose();
@@ -105,7 +108,13 @@ namespace Galbetro.Tests
             Miss();
             WaitUntil(() => Alpha<PromptOverlay>() == 1f);
             Assert.Equal(Texts.SecondChance, Find<PromptOverlay>().PromptText.text);
-            Find<PromptOverlay>().OnAccept();
+            return Find<PromptOverlay>();
+        }
+
+        [Fact]
+        public void AnAcceptedSecondChanceGoesOnWithTheSummaryHiddenAndTheScoreBack()
+        {
+            OfferSecondChance().OnAccept();
             WaitUntil(() => Poly.GameState == GameState.Started);
             Wait(1f);
             Assert.Equal(0f, Alpha<PromptOverlay>());
@@ -114,20 +123,16 @@ namespace Galbetro.Tests
             Assert.Equal(Find<ScoreOverlay>().DefaultPosition, ((RectTransform)Find<ScoreOverlay>().ScoreText.transform).anchoredPosition.y);
             Hit();
             WaitUntil(() => Poly.StartLevel == 2);
+        }
 
-            Lose();
-            NextRun();
-            Lose();
-            NextRun();
-            Lose();
-            NextRun();
-            Hit();
-            Hit();
-            Miss();
-            WaitUntil(() => Alpha<PromptOverlay>() == 1f);
-            Find<PromptOverlay>().OnReject();
+        [Fact]
+        public void ADeclinedSecondChanceDestroysThePoly()
+        {
+            OfferSecondChance().OnReject();
             WaitUntil(() => Poly.GameState == GameState.Defeated);
             Assert.Empty(Edges);
+            Wait(0.6f);
+            Assert.Equal(0f, Alpha<PromptOverlay>());
         }
 
         [Fact]
