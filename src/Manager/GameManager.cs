@@ -30,18 +30,13 @@ namespace Galbetro.Components.Manager
 
         public override void OnEvent(int eventName, object data)
         {
-            switch (eventName)
-            {
-                case EventType.UIGameOverlayReset:
-                    EventManager.Global.Fire(EventType.UI.SHOW_MENU);
-                    EventManager.Global.Fire(EventType.UI.SHOW_GAME);
-                    EventManager.Global.Fire(EventType.GameStart);
-                    break;
+            // Both hide the summary and bring the score back; only a reset starts a new run.
+            EventManager.Global.Fire(EventType.UI.SHOW_MENU);
+            EventManager.Global.Fire(EventType.UI.SHOW_GAME);
 
-                case EventType.Retry:
-                    EventManager.Global.Fire(EventType.UI.SHOW_MENU);
-                    EventManager.Global.Fire(EventType.UI.SHOW_GAME);
-                    break;
+            if (eventName == EventType.UIGameOverlayReset)
+            {
+                EventManager.Global.Fire(EventType.GameStart);
             }
         }
 
@@ -203,7 +198,6 @@ namespace Galbetro.Components.Manager
             score.OutAnchorMin = new Vector3(-1f, 0.6f, 0f);
             score.AnchorMax = new Vector3(1f, 0.7f, 0f);
             score.BlinkScale = new Vector3(1.3f, 1.3f, 1f);
-            score.SummaryScale = Vector3.one;
             score.EndlessScoreSize = 120;
             score.EndlessScoreResultSize = 160;
             score.LevelsScoreSize = 60;

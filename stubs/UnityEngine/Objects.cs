@@ -44,6 +44,9 @@ namespace UnityEngine
             return (T)map[original];
         }
 
+        /// <summary>
+        /// The live behaviours of type T on active objects.
+        /// </summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
