@@ -105,7 +105,6 @@ namespace Galbetro.Components.Manager
             edgeContainer.SetActive(true);
 
             var levels = ScriptableObject.CreateInstance<PolySettings>();
-            levels.Deathmode = Deathmode.Instant;
 
             var endless = ScriptableObject.CreateInstance<PolySettings>();
             endless.Deathmode = Deathmode.CriticalEdge;
