@@ -1,3 +1,5 @@
+using System.Linq;
+using Galbetro.Components.Manager;
 using Galbetro.Components.Managers;
 using Galbetro.Components.UI;
 using Galbetro.Data.Assets;
@@ -121,6 +123,7 @@ namespace Galbetro.Tests
             Assert.Equal(0f, Alpha<SummaryOverlay>());
             Assert.Equal(1f, Alpha<ScoreOverlay>());
             Assert.Equal(Find<ScoreOverlay>().DefaultPosition, ((RectTransform)Find<ScoreOverlay>().ScoreText.transform).anchoredPosition.y);
+            Assert.All(Edges.Where(e => e.Lit), e => Assert.Equal(ColorSchemeManager.Instance.CurrentHighlightColor, e.GetComponent<Renderer>().material.color));
             Hit();
             WaitUntil(() => Poly.StartLevel == 2);
         }

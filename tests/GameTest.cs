@@ -174,10 +174,10 @@ namespace Galbetro.Tests
         }
 
         /// <summary>
-        /// Runs the console start in a new process on the same preferences file and returns what
-        /// it prints.
+        /// Starts the console start in a new process on the same preferences file, its input and
+        /// output open to the test.
         /// </summary>
-        protected static string Play(string commands)
+        protected static Process StartPlay()
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
             {
@@ -185,7 +185,15 @@ namespace Galbetro.Tests
                 RedirectStandardOutput = true,
                 WorkingDirectory = Directory.GetCurrentDirectory()
             };
-            using var process = Process.Start(start);
+            return Process.Start(start);
+        }
+
+        /// <summary>
+        /// Runs the console start on the given commands and returns what it prints.
+        /// </summary>
+        protected static string Play(string commands)
+        {
+            using var process = StartPlay();
             process.StandardInput.Write(commands);
             process.StandardInput.Close();
             var output = process.StandardOutput.ReadToEnd();

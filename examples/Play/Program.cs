@@ -34,7 +34,7 @@ while ((line = Console.ReadLine()) != null)
     {
         continue;
     }
-    switch (words[0])
+    switch (Complete(words) ? words[0] : "")
     {
         case "tap":
             Press(center, center, 0);
@@ -51,7 +51,8 @@ while ((line = Console.ReadLine()) != null)
         case "state":
             var poly = Polyhedron.Instance;
             var endless = LocalDataHelper.GameMode == GameMode.Endless;
-            Console.WriteLine($"mode {LocalDataHelper.GameMode}, level {(endless ? poly.Level : poly.StartLevel)}, shape {poly.Name}, sides {poly.CurrentSides}, state {poly.GameState}, edges hit {poly.EdgesHit}, score {poly.Score}, top level {LocalDataHelper.TopLevel}");
+            var facing = poly.GameState == GameState.Started ? UnityEngine.Object.FindObjectsOfType<Shooter>()[0].NearestEdge() : null;
+            Console.WriteLine($"mode {LocalDataHelper.GameMode}, level {(endless ? poly.Level : poly.StartLevel)}, shape {poly.Name}, sides {poly.CurrentSides}, state {poly.GameState}, edges hit {poly.EdgesHit}, score {poly.Score}, top level {LocalDataHelper.TopLevel}" + (facing == null ? "" : facing.Lit ? ", facing lit" : ", facing unlit"));
             break;
         case "screen":
             foreach (var overlay in UnityEngine.Object.FindObjectsOfType<OverlayGroup>().Where(o => o.CanvasGroup.alpha > 0f))
@@ -61,6 +62,11 @@ while ((line = Console.ReadLine()) != null)
                     .Select(t => t.text);
                 Console.WriteLine($"{overlay.gameObject.name}: {string.Join(" | ", texts)}");
             }
+            foreach (var url in Application.OpenedUrls)
+            {
+                Console.WriteLine("opened " + url);
+            }
+            Application.OpenedUrls.Clear();
             break;
         default:
             Console.WriteLine("unknown command: " + line);
@@ -69,6 +75,17 @@ while ((line = Console.ReadLine()) != null)
 }
 
 static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+
+// Whether the command has the arguments it reads; one without them counts as unknown.
+static bool Complete(string[] words) => words[0] switch
+{
+    "swipe" => words.Length > 2 && IsNumber(words[1]) && IsNumber(words[2]),
+    "wait" => words.Length > 1 && IsNumber(words[1]),
+    "click" => words.Length > 1,
+    _ => true
+};
+
+static bool IsNumber(string word) => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
 
 static void Steps(int frames)
 {

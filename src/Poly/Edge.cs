@@ -6,8 +6,9 @@ namespace Galbetro.Components.Poly
     using UnityEngine;
 
     /// <summary>
-    /// One side of the poly. An unlit edge lights when hit; a lit one degenerates the poly and
-    /// turns critical. Edges come from ComponentManager's pool and go back to it on Deactivate.
+    /// One side of the poly. An unlit edge lights when hit; a lit one degenerates the poly and,
+    /// in the CriticalEdge death mode, turns critical. Edges come from ComponentManager's pool
+    /// and go back to it on Deactivate.
     /// </summary>
     public class Edge : MonoBehaviour
     {
@@ -50,7 +51,10 @@ namespace Galbetro.Components.Poly
                 EventManager.Global.Fire(EventType.EdgeDegenerate, this);
 
                 // A second miss on this edge ends a CriticalEdge run.
-                this.SetCritical();
+                if (Polyhedron.Instance.CurrentSettings.Deathmode == Deathmode.CriticalEdge)
+                {
+                    this.SetCritical();
+                }
             }
         }
 
