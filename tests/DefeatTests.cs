@@ -5,6 +5,8 @@ using Galbetro.Components.UI;
 using Galbetro.Data.Assets;
 using Galbetro.Helpers.Enums;
 using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Galbetro.Tests
@@ -96,11 +98,16 @@ namespace Galbetro.Tests
 
         /// <summary>
         /// Loses twice, then misses with two of the three edges lit: the third attempt offers the
-        /// second chance.
+        /// second chance, without an ad once premium is bought.
         /// </summary>
-        private static PromptOverlay OfferSecondChance()
+        private static PromptOverlay OfferSecondChance(bool premium = false)
         {
             StartGame();
+            if (premium)
+            {
+                UnityPurchasing.MarkPaid(PurchaseManager.PremiumProductId);
+                Find<SummaryOverlay>().OnBuyPremium();
+            }
             Lose();
             NextRun();
             Lose();
@@ -109,7 +116,7 @@ namespace Galbetro.Tests
             Hit();
             Miss();
             WaitUntil(() => Alpha<PromptOverlay>() == 1f);
-            Assert.Equal(Texts.SecondChance, Find<PromptOverlay>().PromptText.text);
+            Assert.Equal(premium ? Texts.PremiumSecondChance : Texts.SecondChance, Find<PromptOverlay>().PromptText.text);
             return Find<PromptOverlay>();
         }
 
@@ -126,6 +133,14 @@ namespace Galbetro.Tests
             Assert.All(Edges.Where(e => e.Lit), e => Assert.Equal(ColorSchemeManager.Instance.CurrentHighlightColor, e.GetComponent<Renderer>().material.color));
             Hit();
             WaitUntil(() => Poly.StartLevel == 2);
+        }
+
+        [Fact]
+        public void APremiumPlayerGoesOnAfterASecondChanceWhereAdsAreUnsupported()
+        {
+            Advertisement.isSupported = false;
+            OfferSecondChance(premium: true).OnAccept();
+            WaitUntil(() => Poly.GameState == GameState.Started);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using Galbetro.Components.UI;
 using Galbetro.Helpers;
 using Galbetro.Helpers.Enums;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
@@ -37,6 +38,7 @@ namespace Galbetro.Tests
             UnityEngine.Random.InitState(7);
             Application.platform = RuntimePlatform.Android;
             Application.OpenedUrls.Clear();
+            Advertisement.isSupported = true;
             Social.ReportedScores.Clear();
             foreach (var id in AchievementIds)
             {

@@ -113,6 +113,13 @@ namespace Galbetro.Tests
             Wait(1.2f);
             Assert.Equal(0f, Alpha<PurchaseOverlay>());
 
+            purchase.FadeDuration = 0f;
+            Find<SummaryOverlay>().OnBuyPremium();
+            Assert.Equal(1f, Alpha<PurchaseOverlay>());
+            Assert.Equal(English.PurchaseFailed, purchase.Message.text);
+            purchase.Dismiss();
+            Assert.Equal(0f, Alpha<PurchaseOverlay>());
+
             UnityPurchasing.MarkPaid(PurchaseManager.PremiumProductId);
             Find<SummaryOverlay>().OnBuyPremium();
             Assert.True(LocalDataHelper.Premium);

@@ -174,9 +174,9 @@ namespace Galbetro.Components.Manager
 
         private void ShowAd(AdType adType)
         {
-            // When ads are unsupported or uninitialized nothing fires, not even RewardAdComplete
-            // or ShowNativeRate.
-            if (Advertisement.isSupported && Advertisement.isInitialized)
+            // When ads are unsupported or uninitialized nothing fires, not even ShowNativeRate;
+            // only a premium player's reward, which needs no ad, still comes.
+            if ((Advertisement.isSupported && Advertisement.isInitialized) || (adType == AdType.Incentivised && LocalDataHelper.Premium))
             {
                 switch (adType)
                 {

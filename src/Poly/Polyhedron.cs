@@ -971,7 +971,7 @@ namespace Galbetro.Components.Poly
             // types start at 24, 28, 32, 36, 40, 44 and 48 sides.
             if (sides % 6 == 0 && sides / 6f > 3)
             {
-                count += 2;
+                count += 3;
             }
 
             if (sides % 7 == 0 && sides / 7f > 3)

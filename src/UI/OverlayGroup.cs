@@ -58,6 +58,12 @@ namespace Galbetro.Components.UI
 
 				yield return null;
 			}
+
+			// Without a frame to run, the target is set at once.
+			if (duration <= 0f)
+			{
+				CanvasGroup.alpha = to;
+			}
 		}
 
 		#endregion

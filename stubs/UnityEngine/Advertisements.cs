@@ -1,5 +1,5 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements): no ad is shown; an ad is
-// always ready and every Show finishes at once.
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements): no ad is shown; ads are
+// supported unless a test says otherwise, an ad is always ready and every Show finishes at once.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,7 +18,7 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool isSupported => true;
+        public static bool isSupported { get; set; } = true;
 
         public static bool isInitialized => true;
 
