@@ -16,10 +16,7 @@ namespace Galbetro.Components.UI
 	{
 		#region static properties
 
-		/// <summary>
-		/// Must equal the id fired when the language changes; PromptOverlay uses the same value.
-		/// </summary>
-		private const int LocalizationChanged = 10014;
+		private const int LocalizationChanged = EventType.Local.SET_LANGUAGE;
 
 		private static int[] EventTypes = new int[]
 		{

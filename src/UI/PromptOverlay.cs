@@ -16,7 +16,7 @@ namespace Galbetro.Components.UI
 	{
 		#region static properties
 
-		private const int LocalizationChanged = 10014;
+		private const int LocalizationChanged = EventType.Local.SET_LANGUAGE;
 
 		private static int[] EventTypes = new int[]
 		{

@@ -19,14 +19,14 @@ namespace Galbetro.Components.UI
 		#region static properties
 
 		/// <summary>
-		/// Must match the ids fired for purchase and restore progress; only these six are handled.
+		/// Purchase and restore progress; only these six are handled.
 		/// </summary>
-		private const int PurchaseStarted = 61001;
-		private const int PurchaseSucceeded = 61002;
-		private const int PurchaseFailed = 61003;
-		private const int RestoreStarted = 61004;
-		private const int RestoreSucceeded = 61005;
-		private const int RestoreFailed = 61006;
+		private const int PurchaseStarted = EventType.UIEvent.PURCHASE_STARTED;
+		private const int PurchaseSucceeded = EventType.UIEvent.PURCHASE_SUCCESS;
+		private const int PurchaseFailed = EventType.UIEvent.PURCHASE_FAILED;
+		private const int RestoreStarted = EventType.UIEvent.RESTORE_PURCHASE_STARTED;
+		private const int RestoreSucceeded = EventType.UIEvent.RESTORE_PURCHASE_COMPLETE;
+		private const int RestoreFailed = EventType.UIEvent.RESTORE_PURCHASE_FAILED;
 
 		private static int[] EventTypes = new int[]
 		{
