@@ -129,8 +129,8 @@ namespace Galbetro.Components.Poly
 
         private PolyType CurrentPolyType;
 
-        private List<float> SteppedRatios = new List<float>(10) { Capacity = 10 };
-        private List<PolyType> PolyTypes = new List<PolyType>(10) { Capacity = 10 };
+        private List<float> SteppedRatios = new List<float>(10);
+        private List<PolyType> PolyTypes = new List<PolyType>(10);
 
         /// <summary>
         /// -1 means no hit yet this level.
@@ -224,7 +224,7 @@ namespace Galbetro.Components.Poly
                 else
                 {
                     // A custom speed of 0 means the computed speed is used.
-                    if (this.CurrentPolyType == PolyType.CustomPoly && this.CustomPoly.RotationSpeed != default(float))
+                    if (this.CurrentPolyType == PolyType.CustomPoly && this.CustomPoly.RotationSpeed != 0f)
                     {
                         return this.CustomPoly.RotationSpeed;
                     }
@@ -1545,7 +1545,7 @@ namespace Galbetro.Components.Poly
                         // Each hit beyond the threshold grows the poly more the further the level
                         // has gone: halfway through gives the midpoint of the two factors, capped
                         // at MaxScale.
-                        this.scale = Mathf.Min(this.CurrentSettings.MaxScale, this.scale + Mathf.Lerp(this.CurrentSettings.StreakRegenerateFactor, this.CurrentSettings.MaxStreakRegenerateFactor, (float)this.EdgesHit / (float)this.CurrentSides));
+                        this.scale = Mathf.Min(this.CurrentSettings.MaxScale, this.scale + Mathf.Lerp(this.CurrentSettings.StreakRegenerateFactor, this.CurrentSettings.MaxStreakRegenerateFactor, (float)this.EdgesHit / this.CurrentSides));
                         this.StartCoroutine(this.Scale(this.scale, 0.15f));
 
                         EventManager.Global.Fire(EventType.SfxStreakRegenerate);
@@ -1629,7 +1629,7 @@ namespace Galbetro.Components.Poly
                 if (this.scale > this.CurrentSettings.MinScale)
                 {
                     // Degeneration is enabled, update the scale
-                    this.scale = Mathf.Max(this.CurrentSettings.MinScale, this.scale - Mathf.Lerp(this.CurrentSettings.MaxDegenerateFactor, this.CurrentSettings.DegenerateFactor, (float)this.EdgesHit / (float)this.CurrentSides));
+                    this.scale = Mathf.Max(this.CurrentSettings.MinScale, this.scale - Mathf.Lerp(this.CurrentSettings.MaxDegenerateFactor, this.CurrentSettings.DegenerateFactor, (float)this.EdgesHit / this.CurrentSides));
 
                     // Poly is destroyed because there is no more edges and degeneration is slated to exceed 0
                     if (this.CurrentSettings.Deathmode == Deathmode.NoMoreEdges && this.scale <= this.CurrentSettings.MinScale)

@@ -45,7 +45,7 @@ namespace Galbetro.Components.UI
 		{
 			while (true)
 			{
-				float aspect = (float)Screen.width / (float)Screen.height;
+				float aspect = (float)Screen.width / Screen.height;
 
 				if (_lastAspect != aspect)
 				{
