@@ -1429,14 +1429,14 @@ namespace Galbetro.Components.Poly
                 var end = start + (positionDirection * this.DeathShakePositionDelta * Mathf.Lerp(1, 0.1f, iterations / this.DeathShakeIterations) * Vector3.right);
                 var startScale = this.transform.localScale;
                 // The shrink accumulates over the iterations; GameCrash relies on this total.
-                var endscale = this.transform.localScale - (this.DeathShakeScaleDelta * Vector3.one);
+                var endScale = this.transform.localScale - (this.DeathShakeScaleDelta * Vector3.one);
 
                 while (time < this.DeathShakeInterval)
                 {
                     time += Time.deltaTime;
 
                     this.Pivot.transform.localPosition = Vector3.Lerp(start, end, time / this.DeathShakeInterval);
-                    this.transform.localScale = Vector3.Lerp(startScale, endscale, time / this.DeathShakeInterval);
+                    this.transform.localScale = Vector3.Lerp(startScale, endScale, time / this.DeathShakeInterval);
 
                     yield return null;
                 }

@@ -191,12 +191,12 @@ namespace Galbetro.Components.UI
 
                     //cntr w = 360
                     //offset w = 40
-                    var a = (360f - LayoutUtility.GetPreferredWidth(StreakLabel.transform as RectTransform) / 2f + 40f) / 720f;
+                    var streakAnchorX = (360f - LayoutUtility.GetPreferredWidth(StreakLabel.transform as RectTransform) / 2f + 40f) / 720f;
 
-                    UIHelper.Anchor(StreakLabel.gameObject, new Vector2(a, 1f), Vector2.one);
+                    UIHelper.Anchor(StreakLabel.gameObject, new Vector2(streakAnchorX, 1f), Vector2.one);
                     // The streak number uses the same x for both anchor corners, so it is pinned
                     // to the label's left edge and then moved by the per-digit offset on each hit.
-                    UIHelper.Anchor(StreakText.gameObject, new Vector2(a, 1f), new Vector2(a, 1f));
+                    UIHelper.Anchor(StreakText.gameObject, new Vector2(streakAnchorX, 1f), new Vector2(streakAnchorX, 1f));
 
                     // A language change after a defeat must rebuild the level text in the new
                     // language, using the mode and level saved when the defeat began.
@@ -305,11 +305,11 @@ namespace Galbetro.Components.UI
             // Fade out before resizing and moving the text, so the layout change is not seen.
             yield return Overlay.Fade(1f, 0f, 0.5f);
 
-            var a = LocalDataHelper.GameMode == GameMode.Endless ?
+            var resultSize = LocalDataHelper.GameMode == GameMode.Endless ?
                 EndlessScoreResultSize : LevelsScoreResultSize;
 
-            ScoreText.fontSize = a;
-            ShareScoreText.fontSize = a;
+            ScoreText.fontSize = resultSize;
+            ShareScoreText.fontSize = resultSize;
 
             UIHelper.Position(ScoreText.gameObject, 0f, SummaryPosition);
 
