@@ -1,3 +1,4 @@
+using System.Linq;
 using Galbetro.Components.Managers;
 using Galbetro.Components.UI;
 using Galbetro.Data.Assets;
@@ -61,6 +62,19 @@ namespace Galbetro.Tests
             Assert.Equal(sides, Poly.Sides);
             Assert.Equal(sides, Edges.Length);
             Assert.Equal(name, Poly.Name);
+        }
+
+        [Fact]
+        public void ASideNearerTheCentreThanItsNeighboursIsHitWhenItFacesTheShooter()
+        {
+            LocalDataHelper.TopLevel = 17;
+            StartGame();
+            Assert.Equal("Serrated Pentadecahedron", Poly.Name);
+            var inner = Edges.OrderBy(e => e.transform.localPosition.magnitude).First();
+
+            Shoot(e => e == inner);
+            Assert.True(inner.Lit);
+            Assert.Single(Edges, e => e.Lit);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace Galbetro.Components.Poly
     using UnityEngine;
 
     /// <summary>
-    /// Sits below the poly; each tap during a run hits the active edge nearest to it.
+    /// Sits below the poly; each tap during a run hits the active edge that faces it.
     /// </summary>
     public class Shooter : BaseComponent
     {
@@ -33,23 +33,45 @@ namespace Galbetro.Components.Poly
             }
         }
 
+        /// <summary>
+        /// The active edge facing the shooter: the side that the line from the poly's centre
+        /// toward the shooter crosses, seen in the edges' own plane (EdgeContainer's local x-z
+        /// plane). Where the line runs through a corner, the side whose crossing lies further
+        /// from its ends wins.
+        /// </summary>
         public Edge NearestEdge()
         {
+            var container = Polyhedron.Instance.EdgeContainer.transform;
+            var toShooter = container.InverseTransformPoint(this.transform.position);
             Edge nearest = null;
-            var nearestDistance = float.MaxValue;
+            var nearestInside = float.MinValue;
 
-            foreach (var edge in Polyhedron.Instance.EdgeContainer.GetComponentsInChildren<Edge>())
+            foreach (var edge in container.GetComponentsInChildren<Edge>())
             {
-                var distance = Vector3.Distance(edge.transform.position, this.transform.position);
+                // An edge's scaled local y axis runs from one end of its side to the other.
+                var start = container.InverseTransformPoint(edge.transform.TransformPoint(0.5f * Vector3.down));
+                var side = container.InverseTransformPoint(edge.transform.TransformPoint(0.5f * Vector3.up)) - start;
+                var cross = Cross(toShooter, side);
 
-                if (distance < nearestDistance)
+                if (cross == 0f || Cross(start, side) / cross <= 0f)
+                {
+                    continue;
+                }
+
+                // Where the line crosses the side, from 0 at its start to 1 at its end.
+                var along = Cross(start, toShooter) / cross;
+                var inside = Mathf.Min(along, 1f - along);
+
+                if (inside > nearestInside)
                 {
                     nearest = edge;
-                    nearestDistance = distance;
+                    nearestInside = inside;
                 }
             }
 
             return nearest;
         }
+
+        private static float Cross(Vector3 a, Vector3 b) => a.x * b.z - a.z * b.x;
     }
 }
